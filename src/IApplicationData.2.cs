@@ -18,7 +18,7 @@ namespace Solrator
     #endregion
 
     #region Interfaces
-    public interface IApplicationData
+    public partial interface IApplicationData
     {
         #region Methods
         /// <summary>

@@ -1134,8 +1134,11 @@ namespace Solrator
 
         private void CmdAbout()
         {
-            Solrator.Windows.AboutDialog dlg = new Solrator.Windows.AboutDialog();
-            dlg.ShowDialog();
+            object[] descriptions = System.Reflection.Assembly.GetExecutingAssembly().GetCustomAttributes(
+                typeof(System.Reflection.AssemblyDescriptionAttribute), false);
+            new ConsoleIO().ShowAbout(this, System.Windows.Forms.Application.ProductName,
+                System.Windows.Forms.Application.CompanyName, System.Windows.Forms.Application.ProductVersion,
+                ((System.Reflection.AssemblyDescriptionAttribute)descriptions[0]).Description);
         }
 
         private void CmdClose()

@@ -6,7 +6,7 @@ namespace Solrator
     /// <summary>
     /// Represents an element of an expression.
     /// </summary>
-    public class Token
+    public partial class Token
     {
         #region Members
         #region Precidence Enumerables
@@ -55,21 +55,11 @@ namespace Solrator
         public const int TOKEN_SEPARATOR = 21;
         #endregion
 
-        #region Private Members
-        private Int32 type;
-        private String text;
-        private Int32 precidence;
-        private Double value;
-        private Int32 line;
-        private List<Token> tokens;
-        #endregion
         #endregion
 
         #region Construction
         #region Constructors
         public Token() { Construct(); }
-        public Token(Token o) { Construct(o); }
-        public Token(Int32 line, String text) { Construct(line, text); }
         /// <summary>
         /// The char overload stores the single character as text and sets no value.
         /// </summary>
@@ -147,16 +137,7 @@ namespace Solrator
         #endregion
 
         #region Accessors
-        public Int32 Precidence { get { return this.precidence; } set { this.precidence = value; } }
-        public String Text { get { return this.text; } set { this.text = value; } }
-        public Int32 Type { get { return this.type; } set { this.type = value; } }
-        public Double Value { get { return this.value; } set { this.value = value; } }
         public Int32 Line { get { return this.line; } set { this.line = value; } }
-        /// <summary>
-        /// Only the list reference is read-only; callers add and remove child tokens through it
-        /// directly.
-        /// </summary>
-        public List<Token> Tokens { get { return this.tokens; } }
         #endregion
     }
 }

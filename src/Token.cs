@@ -5,7 +5,7 @@ namespace Solrator {
     /// <summary>
     /// summary description for Token
     /// </summary>
-    public class Token {
+    public partial class Token {
         // constants
         public const int STRING = 0;
         public const int NUMBER = 2;
@@ -46,9 +46,6 @@ namespace Solrator {
         public int Type {
             get { return type; }
             set { type = value; }
-        }
-        public int Line {
-            get { return line; }
         }
         public string Text {
             get { return text; }

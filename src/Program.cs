@@ -1,0 +1,18 @@
+using System;
+
+namespace Solrator
+{
+    /// <summary>
+    /// Starts the program with its main window.
+    /// </summary>
+    static class Program
+    {
+        [STAThread]
+        static void Main()
+        {
+            System.Windows.Forms.Application.EnableVisualStyles();
+            System.Windows.Forms.Application.SetCompatibleTextRenderingDefault(false);
+            System.Windows.Forms.Application.Run(new MainForm());
+        }
+    }
+}

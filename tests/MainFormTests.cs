@@ -1,0 +1,154 @@
+using System;
+using System.IO;
+using System.Windows.Forms;
+using NUnit.Framework;
+using Solrator.Windows;
+
+namespace Solrator.Tests
+{
+    [TestFixture, RequiresSTA]
+    public class MainFormTests
+    {
+        MainForm form;
+
+        [TearDown]
+        public void DisposeForm()
+        {
+            if (form != null) form.Dispose();
+            form = null;
+        }
+
+        T Get<T>(string name)
+        {
+            return Gui.Field<T>(form, name);
+        }
+
+        Application App
+        {
+            get { return Get<Application>("app"); }
+        }
+
+        /// <summary>
+        /// Starts the program's window and makes a new model through File > New.
+        /// </summary>
+        void StartWithNewModel(params string[] options)
+        {
+            form = new MainForm();
+            form.Show();
+            Gui.WhenShown("New Model", delegate(Form dialog)
+            {
+                Gui.Field<TextBox>(dialog, "textBoxName").Text = "Plan";
+                foreach (string option in options)
+                    Gui.Field<DataGridView>(dialog, "dataGridViewMain").Rows.Add(option);
+                Gui.Field<Button>(dialog, "buttonOk").PerformClick();
+            });
+            Gui.WhenShown("Model Properties", delegate(Form dialog)
+            {
+                Gui.Field<Button>(dialog, "buttonOk").PerformClick();
+            });
+            Get<ToolStripMenuItem>("menuItemNew").PerformClick();
+        }
+
+        string SolveOnSolutionTab(string code)
+        {
+            Get<SyntaxSensitiveTextBox>("textBoxCode").Text = code;
+            Get<TabControl>("tabControlMain").SelectedIndex = 1;
+            return Get<TextBox>("textBoxErrorMessage").Text;
+        }
+
+        [Test]
+        public void StartsInTheInitialState()
+        {
+            form = new MainForm();
+            form.Show();
+            Assert.AreEqual("Solrator", form.Text);
+            foreach (string item in new[] { "menuItemNew", "menuItemOpen", "menuItemDownload", "menuItemExit" })
+                Assert.IsTrue(Get<ToolStripMenuItem>(item).Enabled, item);
+            foreach (string item in new[] { "menuItemClose", "menuItemSave", "menuItemUndo", "menuItemProperties" })
+                Assert.IsFalse(Get<ToolStripMenuItem>(item).Enabled, item);
+            Assert.IsFalse(Get<SyntaxSensitiveTextBox>("textBoxCode").Enabled);
+        }
+
+        [Test]
+        public void FileNewMakesAnEmptyModelWithItsOptions()
+        {
+            StartWithNewModel("Y1", "Y2");
+            Assert.AreEqual("Plan", App.Model.Name);
+            CollectionAssert.AreEqual(new[] { "Y1", "Y2" }, App.Model.Options);
+            Assert.AreEqual(ApplicationState.Editing, App.State);
+            Assert.IsFalse(App.Dirty);
+            SyntaxSensitiveTextBox code = Get<SyntaxSensitiveTextBox>("textBoxCode");
+            Assert.IsTrue(code.Enabled);
+            Assert.AreEqual("", code.Text);
+        }
+
+        [Test]
+        public void EditingColoursKeywordsAndBecomesAnUndoStepAfterAPause()
+        {
+            StartWithNewModel("Y1", "Y2");
+            SyntaxSensitiveTextBox code = Get<SyntaxSensitiveTextBox>("textBoxCode");
+            code.Text = "A = 1, PREVIOUS + 1\nCOMMENT grows\nCOLUMN T = SUM Y1 THROUGH Y2";
+            Gui.Wait(500);
+            Assert.AreEqual("", App.Model.Code);
+            Gui.Wait(2000);
+            Assert.AreEqual(code.Text, App.Model.Code);
+            Assert.IsTrue(App.Dirty);
+            Assert.IsTrue(Get<ToolStripMenuItem>("menuItemUndo").Enabled);
+
+            code.RefreshColors();
+            code.Select(code.Text.IndexOf("PREVIOUS"), 8);
+            Assert.AreEqual(System.Drawing.Color.Blue, code.SelectionColor);
+            code.Select(code.Text.IndexOf("grows"), 5);
+            Assert.AreEqual(System.Drawing.Color.DarkGray, code.SelectionColor);
+            code.Select(code.Text.IndexOf("THROUGH"), 7);
+            Assert.AreEqual(System.Drawing.Color.Blue, code.SelectionColor);
+            code.Select(0, 1);
+            Assert.AreEqual(System.Drawing.Color.Black, code.SelectionColor);
+        }
+
+        [Test]
+        public void SolutionTabShowsTheTable()
+        {
+            StartWithNewModel("Y1", "Y2", "Y3");
+            Assert.AreEqual("", SolveOnSolutionTab("SALES = 100, PREVIOUS * 2\nCOLUMN TOTAL = SUM Y1 THROUGH Y3"));
+
+            ListView list = Get<ListView>("listViewSolution");
+            Assert.IsTrue(list.Visible);
+            string[] headers = new string[list.Columns.Count];
+            for (int i = 0; i < headers.Length; i++)
+                headers[i] = list.Columns[i].Text;
+            CollectionAssert.AreEqual(new[] { "Object", "Y1", "Y2", "Y3", "TOTAL" }, headers);
+            Assert.AreEqual(1, list.Items.Count);
+            Assert.AreEqual("SALES", list.Items[0].SubItems[0].Text);
+            Assert.AreEqual(String.Format("{0:0.00}", 700.0), list.Items[0].SubItems[4].Text);
+            Assert.AreEqual(ApplicationState.Solution, App.State);
+            Assert.IsTrue(Get<ToolStripMenuItem>("menuItemExportToExcel").Enabled);
+        }
+
+        [Test]
+        public void SolutionTabShowsTheErrorInRed()
+        {
+            StartWithNewModel("Y1");
+            Assert.AreEqual("Row name, ZZ, is not defined. Error line 3.", SolveOnSolutionTab("a = 1\n\nb = zz"));
+            Assert.IsTrue(Get<TextBox>("textBoxErrorMessage").Visible);
+            Assert.IsFalse(Get<ListView>("listViewSolution").Visible);
+        }
+
+        [Test]
+        public void SaveWritesTheModelAndSaysSo()
+        {
+            StartWithNewModel("Y1");
+            string dir = Path.Combine(Path.GetTempPath(), "solrator-form-tests");
+            Directory.CreateDirectory(dir);
+            File.Delete(Path.Combine(dir, "Plan.nlp"));
+            App.CurrentFileName = dir.Replace('/', '\\') + "\\Plan.nlp";
+            App.Dirty = true;
+
+            Get<ToolStripMenuItem>("menuItemSave").PerformClick();
+            Assert.IsTrue(File.Exists(Path.Combine(dir, "Plan.nlp")));
+            Assert.IsFalse(App.Dirty);
+            Assert.AreEqual("File saved.", Get<MessageStatusBar>("messageStatusBar").Items[0].Text);
+            CollectionAssert.AreEqual(new[] { App.CurrentFileName }, App.GetRecentFileList());
+        }
+    }
+}
