@@ -549,8 +549,8 @@ namespace Solrator {
                     list.Add(token);
 
                     if (token.Type == Token.MINUS) {
-                        // A minus at the start of a line, or after an operator, comma or "=", is
-                        // unary; it gets 3 extra precedence so it binds tighter than "^" at the
+                        // A minus at the start of a line, or after an operator, "(", comma or "=",
+                        // is unary; it gets 3 extra precedence so it binds tighter than "^" at the
                         // same paren level.
                         if (list.Count == 1) {
                             token.Type = Token.NEGATIVE;
@@ -562,8 +562,7 @@ namespace Solrator {
                                 list[pos].Type == Token.COLUMN_NAME ||
                                 list[pos].Type == Token.VARIABLE ||
                                 list[pos].Type == Token.PREVIOUS ||
-                                list[pos].Type == Token.CLOSE_PAREN ||
-                                list[pos].Type == Token.OPEN_PAREN)) {
+                                list[pos].Type == Token.CLOSE_PAREN)) {
                                 token.Type = Token.NEGATIVE;
                                 token.Precidence += 3;
                             }

@@ -54,6 +54,8 @@ namespace Solrator.Tests
             CollectionAssert.AreEqual(new double[] { -4, -4, -4, -4, -16, -8 }, Row(model, "MIX"));
         }
 
+        [TestCase("a = (-3) * 2", -6)]
+        [TestCase("a = 2 * (-3 + 1)", -4)]
         [TestCase("a = 5 - (2 - 3)", 6)]
         [TestCase("a = 2 * -3", -6)]
         public void MinusIsANegationAfterAnOperatorOrOpenParenthesis(string code, double expected)
