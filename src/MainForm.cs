@@ -1943,7 +1943,7 @@ namespace Solrator
             ColumnHeader col = null;
             // One column for the row name, one per option, then one per model column. Width is
             // shared evenly: a 990-wide list with 2 options and 3 columns gives 6 columns of 165.
-            int numCols = app.Model.Options.Count + app.Model.ColumnCount + 1;
+            int numCols = app.Model.Options.Count + app.Model.Columns.Count + 1;
             int width = this.listViewSolution.Width / numCols;
             string[] values = new string[numCols];
             col = new ColumnHeader();

@@ -119,6 +119,9 @@ namespace Solrator.Tests
                 headers[i] = list.Columns[i].Text;
             CollectionAssert.AreEqual(new[] { "Object", "Y1", "Y2", "Y3", "TOTAL" }, headers);
             Assert.AreEqual(1, list.Items.Count);
+            Assert.AreEqual(5, list.Items[0].SubItems.Count);
+            foreach (ColumnHeader column in list.Columns)
+                Assert.AreEqual(list.Width / 5, column.Width);
             Assert.AreEqual("SALES", list.Items[0].SubItems[0].Text);
             Assert.AreEqual(String.Format("{0:0.00}", 700.0), list.Items[0].SubItems[4].Text);
             Assert.AreEqual(ApplicationState.Solution, App.State);
