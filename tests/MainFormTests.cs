@@ -135,6 +135,11 @@ namespace Solrator.Tests
             Assert.AreEqual("Row name, ZZ, is not defined. Error line 3.", SolveOnSolutionTab("a = 1\n\nb = zz"));
             Assert.IsTrue(Get<TextBox>("textBoxErrorMessage").Visible);
             Assert.IsFalse(Get<ListView>("listViewSolution").Visible);
+            // The reported line, counted with the blank one, is left selected in the highlight colour.
+            // (Mono's RichTextBox keeps SelectionBackColor but does not draw it.)
+            SyntaxSensitiveTextBox code = Get<SyntaxSensitiveTextBox>("textBoxCode");
+            Assert.AreEqual("b = zz", code.SelectedText);
+            Assert.AreEqual(System.Drawing.Color.Yellow, code.SelectionBackColor);
         }
 
         [Test]

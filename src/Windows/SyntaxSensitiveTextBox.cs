@@ -561,6 +561,7 @@ namespace Solrator.Windows
                 if (str == "\n")
                 {
                     position += str.Length;
+                    curLine++;
 
                     continue;
                 }
@@ -571,8 +572,8 @@ namespace Solrator.Windows
                 // Hightlight error lines
                 for (int i = 0; i < errorLines.Count; i++)
                 {
-                    // errorLines is 1-based. curLine advances only for non-empty lines, so for
-                    // "a\n\nb" the line "b" matches error number 2.
+                    // errorLines is 1-based. curLine advances at every newline, so blank lines
+                    // count too: for "a\n\nb" the line "b" matches error number 3.
                     if (curLine == (errorLines[i] - 1))
                     {
                         SelectionStart = position;
@@ -583,8 +584,6 @@ namespace Solrator.Windows
                     }
                 }
                 position += str.Length;
-
-                curLine++;
             }
 
             // No more painting
