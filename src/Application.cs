@@ -98,7 +98,7 @@ namespace Solrator {
 			this.applicationName		= applicationName;
 			this.applicationRevision	= applicationRevision;
 			this.applicationPath		= GetPath(applicationExecutionPath);
-			this.applicationConfigFileName	= ChangeExtension(applicationExecutionPath, ".xml");
+			this.applicationConfigFileName	= ChangeExtension(applicationExecutionPath, "xml");
 			LoadXml(applicationConfigFileName);
 		}
 
@@ -107,9 +107,8 @@ namespace Solrator {
 		/// </summary>
 		/// <param name="element"></param>
 		public virtual void Construct(System.Xml.XmlElement element) {
-			// Starts from a full reset, so any field not read back from the elements below is left
-			// at its default.
-			Construct();
+			// Fields not read back from the elements below keep their values, so the application's
+			// name, path and settings file name survive a load.
 			
 			foreach (XmlElement node in element.ChildNodes) {
 				// Element names not listed here are ignored.
@@ -307,8 +306,9 @@ namespace Solrator {
 			subNode.InnerText		= this.CurrentPath;
 			node.AppendChild(subNode);
 
-			// Written newest first, from the top of the stack down to index 0.
-			for (int i = recentFilesTos; i >= 0; --i) {
+			// Written oldest first, from index 0 up to the top of the stack, the order in which
+			// loading pushes them back.
+			for (int i = 0; i <= recentFilesTos; ++i) {
 				subNode = doc.CreateElement(PROPERTY_RECENTFILENAME);
 				subNode.InnerText = recentFileStack[i];
 				node.AppendChild(subNode);
@@ -347,6 +347,10 @@ namespace Solrator {
 		/// </summary>
 		/// <param name="fileName">Filename where to save the data</param>
 		public void SaveXml(string fileName) {
+			XmlDocument doc = new XmlDocument();
+			doc.AppendChild(doc.CreateXmlDeclaration("1.0", "", ""));
+			CreateXml(doc, doc);
+			doc.Save(fileName);
 		}
 
 		/// <summary>

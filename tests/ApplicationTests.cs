@@ -84,6 +84,32 @@ namespace Solrator.Tests
         }
 
         [Test]
+        public void SettingsSurviveRestartsBesideTheExe()
+        {
+            string dir = Path.Combine(Path.GetTempPath(), "solrator-settings-tests");
+            Directory.CreateDirectory(dir);
+            string exe = Path.Combine(dir, "Solrator.exe");
+            string settings = Path.Combine(dir, "Solrator.xml");
+            File.Delete(settings);
+
+            Application app = new Application("Solrator", "1.0", exe);
+            app.CurrentFileName = "C:\\models\\a.nlp";
+            app.PushRecentFilesStack("C:\\models\\a.nlp");
+            app.PushRecentFilesStack("C:\\models\\b.nlp");
+            app.SaveXml();
+            Assert.IsTrue(File.Exists(settings));
+
+            for (int start = 2; start <= 3; start++)
+            {
+                app = new Application("Solrator", "1.0", exe);
+                Assert.AreEqual("Solrator", app.ApplicationName);
+                Assert.AreEqual("C:\\models", app.CurrentPath);
+                CollectionAssert.AreEqual(new[] { "C:\\models\\b.nlp", "C:\\models\\a.nlp" }, app.GetRecentFileList());
+                app.SaveXml();
+            }
+        }
+
+        [Test]
         public void PathHelpersSplitBackslashPaths()
         {
             Assert.AreEqual("C:\\a", Application.GetPath("C:\\a\\b.nlp"));
