@@ -36,7 +36,7 @@ namespace Solrator.Tests
         }
 
         /// <summary>
-        /// Runs answer on the next open window titled caption; the caller then opens it. After ten
+        /// Runs answer on the next modal window titled caption; the caller then opens it. After ten
         /// seconds without it, the modal windows are closed so that the test ends and fails.
         /// </summary>
         public static void WhenShown(string caption, Action<Form> answer)
@@ -48,7 +48,7 @@ namespace Solrator.Tests
             {
                 foreach (Form form in System.Windows.Forms.Application.OpenForms)
                 {
-                    if (form.Visible && form.Text == caption)
+                    if (form.Modal && form.Visible && form.Text == caption)
                     {
                         timer.Stop();
                         answer(form);

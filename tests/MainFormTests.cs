@@ -95,6 +95,14 @@ namespace Solrator.Tests
             Assert.IsTrue(App.Dirty);
             Assert.IsTrue(Get<ToolStripMenuItem>("menuItemUndo").Enabled);
 
+            string first = code.Text;
+            code.Text = first + "\nB = A";
+            Gui.Wait(2500);
+            Get<ToolStripMenuItem>("menuItemUndo").PerformClick();
+            Assert.AreEqual(first, code.Text);
+            Get<ToolStripMenuItem>("menuItemRedo").PerformClick();
+            Assert.AreEqual(first + "\nB = A", code.Text);
+
             code.RefreshColors();
             code.Select(code.Text.IndexOf("PREVIOUS"), 8);
             Assert.AreEqual(System.Drawing.Color.Blue, code.SelectionColor);
@@ -104,6 +112,27 @@ namespace Solrator.Tests
             Assert.AreEqual(System.Drawing.Color.Blue, code.SelectionColor);
             code.Select(0, 1);
             Assert.AreEqual(System.Drawing.Color.Black, code.SelectionColor);
+        }
+
+        [Test]
+        public void EditMenuCutsCopiesPastesAndDeletes()
+        {
+            StartWithNewModel("Y1");
+            SyntaxSensitiveTextBox code = Get<SyntaxSensitiveTextBox>("textBoxCode");
+            code.Text = "A = 1";
+            Get<ToolStripMenuItem>("menuItemSelectAll").PerformClick();
+            Get<ToolStripMenuItem>("menuItemCopy").PerformClick();
+            Get<ToolStripMenuItem>("menuItemDelete").PerformClick();
+            Assert.AreEqual("", code.Text);
+            Assert.AreEqual("", App.Model.Code);
+            Get<ToolStripMenuItem>("menuItemPaste").PerformClick();
+            // Mono's rich text paste may end the text with a newline.
+            Assert.AreEqual("A = 1", code.Text.TrimEnd());
+            Assert.AreEqual(code.Text, App.Model.Code);
+            code.Select(0, 4);
+            Get<ToolStripMenuItem>("menuItemCut").PerformClick();
+            Assert.AreEqual("1", App.Model.Code.TrimEnd());
+            Assert.IsTrue(App.Dirty);
         }
 
         [Test]
@@ -140,6 +169,27 @@ namespace Solrator.Tests
             SyntaxSensitiveTextBox code = Get<SyntaxSensitiveTextBox>("textBoxCode");
             Assert.AreEqual("b = zz", code.SelectedText);
             Assert.AreEqual(System.Drawing.Color.Yellow, code.SelectionBackColor);
+        }
+
+        [Test]
+        public void CloseAsksAboutAChangedModelThenReturnsToTheInitialState()
+        {
+            StartWithNewModel("Y1");
+            Get<SyntaxSensitiveTextBox>("textBoxCode").Text = "A = 1";
+            App.Dirty = true;
+            string asked = null;
+            Gui.WhenShown("Solrator", delegate(Form box)
+            {
+                asked = Gui.MessageText(box);
+                box.DialogResult = DialogResult.No;
+            });
+
+            Get<ToolStripMenuItem>("menuItemClose").PerformClick();
+            StringAssert.StartsWith("The model has changed", asked);
+            Assert.AreEqual(ApplicationState.Initial, App.State);
+            Assert.IsFalse(App.Dirty);
+            Assert.AreEqual("", Get<SyntaxSensitiveTextBox>("textBoxCode").Text);
+            Assert.IsFalse(Get<ToolStripMenuItem>("menuItemClose").Enabled);
         }
 
         [Test]

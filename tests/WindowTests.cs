@@ -1,5 +1,6 @@
 using System;
 using System.Diagnostics;
+using System.IO;
 using System.Windows.Forms;
 using NUnit.Framework;
 using Solrator.Windows;
@@ -74,6 +75,29 @@ namespace Solrator.Tests
             Assert.AreEqual("File saved.", bar.Items[0].Text);
             Gui.Wait(500);
             Assert.AreEqual("", bar.Items[0].Text);
+            form.Dispose();
+        }
+
+        [Test]
+        public void CodeBoxOpensAFileColouredAndUnchanged()
+        {
+            string text = "A = 1\nCOLUMN T = SUM Y1 THROUGH Y1";
+            string file = Path.Combine(Path.GetTempPath(), "solrator-code-box.txt");
+            File.WriteAllText(file, text);
+            Form form = new Form();
+            SyntaxSensitiveTextBox box = new SyntaxSensitiveTextBox();
+            form.Controls.Add(box);
+            form.Show();
+            bool reported = false;
+            box.DataChanged += delegate { reported = true; };
+
+            box.Open(file);
+            Gui.Wait(2500);
+            Assert.AreEqual(text, box.Text);
+            Assert.IsFalse(box.TextWasChanged);
+            Assert.IsFalse(reported);
+            box.Select(text.IndexOf("SUM"), 3);
+            Assert.AreEqual(System.Drawing.Color.Blue, box.SelectionColor);
             form.Dispose();
         }
 
