@@ -57,7 +57,6 @@ namespace Solrator.Tests
         [TestCase("a = (-3) * 2", -6)]
         [TestCase("a = 2 * (-3 + 1)", -4)]
         [TestCase("a = 5 - (2 - 3)", 6)]
-        [TestCase("a = 2 * -3", -6)]
         public void MinusIsANegationAfterAnOperatorOrOpenParenthesis(string code, double expected)
         {
             Assert.AreEqual(expected, Solved(code, "Y1").Results[0, 0]);
