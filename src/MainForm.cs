@@ -1078,6 +1078,7 @@ namespace Solrator
             if (ignoreChange)
             {
                 ignoreChange = false;
+                if (this.textBoxCode.Text == app.Model.Code) return;
             }
             app.Model.Code = this.textBoxCode.Text;
             app.PushUndoStack(app.Model);
@@ -1154,6 +1155,7 @@ namespace Solrator
             app.ClearUndoStack();
             // Loads the cleared model's code into the editor. CmdRefresh then applies the Initial
             // state, which disables editing.
+            ignoreChange = true;
             this.textBoxCode.Text = app.Model.Code;
             this.textBoxErrorMessage.Text = "";
             this.comboBoxOption.Items.Clear();
@@ -1169,10 +1171,12 @@ namespace Solrator
         
         private void CmdCut()
         {
+            ignoreChange = true;
             this.textBoxCode.Cut();
             app.Model.Code = this.textBoxCode.Text;
             app.PushUndoStack(app.Model);
             app.Dirty = true;
+            this.ProcessApplicationState();
         }
         
         private void CmdDelete()
@@ -1183,10 +1187,12 @@ namespace Solrator
             {
                 this.textBoxCode.SelectionLength = 1;
             }
+            ignoreChange = true;
             this.textBoxCode.SelectedText = "";
             app.Model.Code = this.textBoxCode.Text;
             app.PushUndoStack(app.Model);
             app.Dirty = true;
+            this.ProcessApplicationState();
         }
 
         private void CmdDownload()
@@ -1315,10 +1321,12 @@ namespace Solrator
                
         private void CmdPaste()
         {
+            ignoreChange = true;
             this.textBoxCode.Paste();
             app.Model.Code = this.textBoxCode.Text;
             app.PushUndoStack(app.Model);
             app.Dirty = true;
+            this.ProcessApplicationState();
         }
         
         private void CmdPasteComment()
@@ -1462,7 +1470,7 @@ namespace Solrator
             if (model != null)
             {
                 app.Model = model;
-                ignoreChange = false;
+                ignoreChange = true;
                 this.textBoxCode.Text = app.Model.Code;
                 this.CmdRefresh();
             }
@@ -1529,7 +1537,7 @@ namespace Solrator
                 // A restored snapshot replaces the whole model, and its code is loaded back into
                 // the editor. A null result means there is nothing to undo.
                 app.Model = model;
-                ignoreChange = false;
+                ignoreChange = true;
                 this.textBoxCode.Text = app.Model.Code;
                 this.CmdRefresh();
             }

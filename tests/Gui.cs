@@ -66,6 +66,25 @@ namespace Solrator.Tests
         }
 
         /// <summary>
+        /// Types path into the file dialog titled caption and presses its Open or Save button. Mono's
+        /// dialog is a form holding an editable file name box beside the file type list.
+        /// </summary>
+        public static void WhenFileAsked(string caption, string path)
+        {
+            WhenShown(caption, delegate(Form dialog)
+            {
+                foreach (Control control in dialog.Controls)
+                {
+                    ComboBox box = control as ComboBox;
+                    if (box != null && box.DropDownStyle != ComboBoxStyle.DropDownList) box.Text = path;
+                }
+                foreach (Control control in dialog.Controls)
+                    if (control is Button && (control.Text == "Open" || control.Text == "Save"))
+                        ((Button)control).PerformClick();
+            });
+        }
+
+        /// <summary>
         /// The text of a message box, which Mono keeps in a private field.
         /// </summary>
         public static string MessageText(Form box)

@@ -28,13 +28,19 @@ namespace Solrator.Tests
             get { return Get<Application>("app"); }
         }
 
+        const string ModelXml = "<?xml version=\"1.0\"?><Model><Name>Plan</Name><Description>Yearly plan</Description>"
+            + "<Code>A = 1, PREVIOUS + 1</Code><Option>Y1</Option><Option>Y2</Option></Model>";
+
         /// <summary>
-        /// Starts the program's window and makes a new model through File > New.
+        /// Starts the program's window, unless it is open already, and makes a new model through File > New.
         /// </summary>
         void StartWithNewModel(params string[] options)
         {
-            form = new MainForm();
-            form.Show();
+            if (form == null)
+            {
+                form = new MainForm();
+                form.Show();
+            }
             Gui.WhenShown("New Model", delegate(Form dialog)
             {
                 Gui.Field<TextBox>(dialog, "textBoxName").Text = "Plan";
@@ -47,6 +53,20 @@ namespace Solrator.Tests
                 Gui.Field<Button>(dialog, "buttonOk").PerformClick();
             });
             Get<ToolStripMenuItem>("menuItemNew").PerformClick();
+        }
+
+        /// <summary>
+        /// Starts the program's window and opens a model file, written here, through File > Open.
+        /// </summary>
+        string OpenModelFile()
+        {
+            string file = Path.Combine(Path.GetTempPath(), "Plan.nlp");
+            File.WriteAllText(file, ModelXml);
+            form = new MainForm();
+            form.Show();
+            Gui.WhenFileAsked("Open Decision Model", file);
+            Get<ToolStripMenuItem>("menuItemOpen").PerformClick();
+            return file;
         }
 
         string SolveOnSolutionTab(string code)
@@ -98,10 +118,17 @@ namespace Solrator.Tests
             string first = code.Text;
             code.Text = first + "\nB = A";
             Gui.Wait(2500);
+            // The program's own text changes are not taken for edits: each step keeps its place
+            // after the code box reports them.
             Get<ToolStripMenuItem>("menuItemUndo").PerformClick();
             Assert.AreEqual(first, code.Text);
+            Gui.Wait(2500);
             Get<ToolStripMenuItem>("menuItemRedo").PerformClick();
             Assert.AreEqual(first + "\nB = A", code.Text);
+            Gui.Wait(2500);
+            Get<ToolStripMenuItem>("menuItemUndo").PerformClick();
+            Assert.AreEqual(first, App.Model.Code);
+            Get<ToolStripMenuItem>("menuItemRedo").PerformClick();
 
             code.RefreshColors();
             code.Select(code.Text.IndexOf("PREVIOUS"), 8);
@@ -129,6 +156,11 @@ namespace Solrator.Tests
             // Mono's rich text paste may end the text with a newline.
             Assert.AreEqual("A = 1", code.Text.TrimEnd());
             Assert.AreEqual(code.Text, App.Model.Code);
+            // One Undo, after the code box has reported the paste, gives back the text before it.
+            Gui.Wait(2500);
+            Get<ToolStripMenuItem>("menuItemUndo").PerformClick();
+            Assert.AreEqual("", code.Text);
+            Get<ToolStripMenuItem>("menuItemRedo").PerformClick();
             code.Select(0, 4);
             Get<ToolStripMenuItem>("menuItemCut").PerformClick();
             Assert.AreEqual("1", App.Model.Code.TrimEnd());
@@ -190,6 +222,20 @@ namespace Solrator.Tests
             Assert.IsFalse(App.Dirty);
             Assert.AreEqual("", Get<SyntaxSensitiveTextBox>("textBoxCode").Text);
             Assert.IsFalse(Get<ToolStripMenuItem>("menuItemClose").Enabled);
+        }
+
+        [Test]
+        public void OpenThenCloseAndCloseThenNewAskNothing()
+        {
+            OpenModelFile();
+            Gui.Wait(2500);
+            Assert.IsFalse(App.Dirty);
+            Get<ToolStripMenuItem>("menuItemClose").PerformClick();
+            Gui.Wait(2500);
+            Assert.IsFalse(App.Dirty);
+            StartWithNewModel("Y1");
+            Assert.AreEqual("Plan", App.Model.Name);
+            Assert.AreEqual(ApplicationState.Editing, App.State);
         }
 
         [Test]
