@@ -67,12 +67,14 @@ namespace Solrator.Tests
 
         /// <summary>
         /// Types path into the file dialog titled caption and presses its Open or Save button. Mono's
-        /// dialog is a form holding an editable file name box beside the file type list.
+        /// dialog is a form holding an editable file name box beside the file type list. Then, if
+        /// given, runs next: it can wait for a window that has the same caption.
         /// </summary>
-        public static void WhenFileAsked(string caption, string path)
+        public static void WhenFileAsked(string caption, string path, Action next = null)
         {
             WhenShown(caption, delegate(Form dialog)
             {
+                if (next != null) next();
                 foreach (Control control in dialog.Controls)
                 {
                     ComboBox box = control as ComboBox;

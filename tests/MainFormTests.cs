@@ -1,5 +1,8 @@
 using System;
 using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Reflection;
 using System.Windows.Forms;
 using NUnit.Framework;
 using Solrator.Windows;
@@ -236,6 +239,91 @@ namespace Solrator.Tests
             StartWithNewModel("Y1");
             Assert.AreEqual("Plan", App.Model.Name);
             Assert.AreEqual(ApplicationState.Editing, App.State);
+        }
+
+        [Test]
+        public void FileOpenReadsTheModelBack()
+        {
+            string file = OpenModelFile();
+            Assert.AreEqual("A = 1, PREVIOUS + 1", Get<SyntaxSensitiveTextBox>("textBoxCode").Text);
+            Assert.AreEqual("Yearly plan", App.Model.Description);
+            CollectionAssert.AreEqual(new[] { "Y1", "Y2" }, App.Model.Options);
+            Assert.AreEqual(file, App.GetRecentFileList()[0]);
+        }
+
+        [Test]
+        public void FileDownloadReadsTheModelFromAUrlAndLeavesItUnnamed()
+        {
+            TcpListener free = new TcpListener(IPAddress.Loopback, 0);
+            free.Start();
+            string url = "http://127.0.0.1:" + ((IPEndPoint)free.LocalEndpoint).Port + "/";
+            free.Stop();
+            HttpListener server = new HttpListener();
+            server.Prefixes.Add(url);
+            server.Start();
+            server.BeginGetContext(delegate(IAsyncResult result)
+            {
+                HttpListenerResponse response = server.EndGetContext(result).Response;
+                byte[] body = System.Text.Encoding.UTF8.GetBytes(ModelXml);
+                response.OutputStream.Write(body, 0, body.Length);
+                response.Close();
+            }, null);
+            form = new MainForm();
+            form.Show();
+            Gui.WhenShown("Download Model", delegate(Form dialog)
+            {
+                Gui.Field<TextBox>(dialog, "data").Text = url + "Plan.nlp";
+                Gui.Field<Button>(dialog, "ok").PerformClick();
+            });
+
+            Get<ToolStripMenuItem>("menuItemDownload").PerformClick();
+            server.Close();
+            Assert.AreEqual("A = 1, PREVIOUS + 1", Get<SyntaxSensitiveTextBox>("textBoxCode").Text);
+            Assert.AreEqual("Yearly plan", App.Model.Description);
+            Assert.AreEqual("", App.CurrentFileName);
+        }
+
+        [Test]
+        public void ExportToExcelWritesTheFormulasThenLooksForExcel()
+        {
+            StartWithNewModel("Y1", "Y2");
+            SolveOnSolutionTab("SALES = 100, PREVIOUS * 2\nCOST = SALES / 2");
+            string csv = Path.Combine(Path.GetTempPath(), "solrator-export.csv");
+            File.Delete(csv);
+            string said = null;
+            Gui.WhenFileAsked("Export to Excel", csv, delegate
+            {
+                Gui.WhenShown("Export to Excel", delegate(Form box)
+                {
+                    said = Gui.MessageText(box);
+                    box.Close();
+                });
+            });
+
+            Get<ToolStripMenuItem>("menuItemExportToExcel").PerformClick();
+            CollectionAssert.AreEqual(new[] { ",\"Y1\",\"Y2\"", "\"SALES\",\"=100\",\"=B2*2\"", "\"COST\",\"=B2/2\",\"=C2/2\"" },
+                File.ReadAllLines(csv));
+            Assert.AreEqual("Error: Excel is not installed on this system.", said);
+        }
+
+        [Test]
+        public void HelpAboutShowsTheAssemblysVersionAndDescription()
+        {
+            form = new MainForm();
+            form.Show();
+            string version = null, description = null;
+            Gui.WhenShown("About Solrator", delegate(Form dialog)
+            {
+                version = Gui.Field<Label>(dialog, "labelVersion").Text;
+                description = Gui.Field<TextBox>(dialog, "textBoxDescription").Text;
+                Gui.Field<Button>(dialog, "buttonOk").PerformClick();
+            });
+
+            Get<ToolStripMenuItem>("menuItemAbout").PerformClick();
+            Assembly program = typeof(MainForm).Assembly;
+            Assert.AreEqual("Version " + program.GetName().Version, version);
+            Assert.AreEqual(((AssemblyDescriptionAttribute)Attribute.GetCustomAttribute(program,
+                typeof(AssemblyDescriptionAttribute))).Description, description);
         }
 
         [Test]
