@@ -1206,6 +1206,7 @@ namespace Solrator
                 "Download Model", "http://");
             if (dlg.ShowDialog() == DialogResult.Cancel) return;
             this.Open(dlg.Value, false);
+            ignoreChange = true;
             // Open stores the URL as the current file name. Clearing it makes a later Save go
             // through Save As.
             app.CurrentFileName = "";

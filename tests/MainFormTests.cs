@@ -281,6 +281,8 @@ namespace Solrator.Tests
             Assert.AreEqual("A = 1, PREVIOUS + 1", Get<SyntaxSensitiveTextBox>("textBoxCode").Text);
             Assert.AreEqual("Yearly plan", App.Model.Description);
             Assert.AreEqual("", App.CurrentFileName);
+            Gui.Wait(2500);
+            Assert.IsFalse(App.Dirty);
         }
 
         [Test]
