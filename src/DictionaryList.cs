@@ -54,6 +54,7 @@ namespace Solrator {
 			}
 			set {
 				valueList[index] = value;
+				dictionary[keyList[index]] = value;
 			}
 		}
 
@@ -62,6 +63,12 @@ namespace Solrator {
 				return dictionary[key];
 			}
 			set {
+				// A new key is added at the end; an existing one keeps its position.
+				if (! dictionary.ContainsKey(key)) {
+					Add(key, value);
+					return;
+				}
+				valueList[keyList.IndexOf(key)] = value;
 				dictionary[key] = value;
 			}
 		}
@@ -121,7 +128,7 @@ namespace Solrator {
 			foreach (TKey localKey in dictionary.Keys) {
 				TValue v = dictionary[localKey];
 				// The first key whose value Equals item is removed.
-				if (v.Equals(item)) {
+				if (Equals(v, item)) {
 					key		= localKey;
 					found	= true;
 					break;
@@ -143,9 +150,11 @@ namespace Solrator {
 				return false;
 
 			TValue item = dictionary[key];
+			// The value goes from the key's own position, even where an earlier key holds an equal value.
+			int index = keyList.IndexOf(key);
 			dictionary.Remove(key);
 			keyList.Remove(key);
-			valueList.Remove(item);
+			valueList.RemoveAt(index);
 
 			return true;
 		}
@@ -163,6 +172,8 @@ namespace Solrator {
 		}
 
 		public void Sort() {
+			// The keys are put in the order of their values, so both lists stay in step.
+			keyList.Sort((a, b) => Comparer<TValue>.Default.Compare(dictionary[a], dictionary[b]));
 			valueList.Sort();
 		}
 	}

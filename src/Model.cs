@@ -348,15 +348,16 @@ namespace Solrator {
             // Split below uses only '\n', so CRLF endings are normalized first.
             rc = rc.Replace(Environment.NewLine, "\n");
             // Keywords are surrounded by tabs, which the tokenizer regex splits on, so they become
-            // separate tokens even if typed next to other text. The match is case-sensitive, so
-            // only upper-case keywords are separated.
-            rc = rc.Replace(Model.KEYWORD_COLUMN, "\tCOLUMN\t");
-            rc = rc.Replace(Model.KEYWORD_SUM, "\tSUM\t");
-            rc = rc.Replace(Model.KEYWORD_THROUGH, "\tTHROUGH\t");
-            rc = rc.Replace(Model.KEYWORD_FOR, "\tFOR\t");
+            // separate tokens even if typed next to an operator. The match is case-sensitive and
+            // takes whole words, so only upper-case keywords are separated and a name such as
+            // FORECAST stays whole.
+            rc = Regex.Replace(rc, @"\b" + Model.KEYWORD_COLUMN + @"\b", "\tCOLUMN\t");
+            rc = Regex.Replace(rc, @"\b" + Model.KEYWORD_SUM + @"\b", "\tSUM\t");
+            rc = Regex.Replace(rc, @"\b" + Model.KEYWORD_THROUGH + @"\b", "\tTHROUGH\t");
+            rc = Regex.Replace(rc, @"\b" + Model.KEYWORD_FOR + @"\b", "\tFOR\t");
             // PREVIOUS gets a tab only in front; its trailing offset and row name stay joined to
             // it and Parse(int, string) splits them from that one token.
-            rc = rc.Replace(Model.KEYWORD_PREVIOUS, "\tPREVIOUS");
+            rc = Regex.Replace(rc, @"\b" + Model.KEYWORD_PREVIOUS, "\tPREVIOUS");
 
             string[] lines = rc.Split('\n');
             return Parse(lines);
@@ -461,11 +462,16 @@ namespace Solrator {
                             // ...).
                             excelVariableTable.Add(tokens[row][0].Text, excelVariableTable.Count + 2);
                             variableList.Add(tokens[row][0].Text);
-                            // VARIABLE_DEFINITION has the same value as VARIABLE, so the defining
-                            // name still counts as a VARIABLE token.
+                            // The defining name is marked apart from the VARIABLE tokens that
+                            // read the row.
                             tokens[row][0].Type = Token.VARIABLE_DEFINITION;
                         }
                     }
+                }
+                // A row line without "=" defines no row, so it cannot be given a place in the grid.
+                if (!columnExpression && tokens[row][0].Type != Token.VARIABLE_DEFINITION) {
+                    errorLineNumbers.Add(tokens[row][0].Line);
+                    return "Invalid syntax in line " + tokens[row][0].Line.ToString() + ".";
                 }
             }
 
@@ -665,11 +671,16 @@ namespace Solrator {
             for (int i = 0; i < tokens.Count; i++) {
                 usedVariables = new DictionaryList<string, string>();
                 // Index 2 skips the row name and "="; only VARIABLE references become
-                // dependencies.
+                // dependencies, with the row that a PREVIOUS names, other than this one.
                 for (int j = 2; j < tokens[i].Count; j++) {
                     if (tokens[i][j].Type == Token.VARIABLE) {
                         if (!usedVariables.ContainsKey(tokens[i][j].Text)) {
                             usedVariables.Add(tokens[i][j].Text, tokens[i][j].Text);
+                        }
+                    }
+                    foreach (Token named in tokens[i][j].Tokens) {
+                        if (named.Type == Token.VARIABLE && variableTable.ContainsKey(named.Text) && named.Text != tokens[i][0].Text && !usedVariables.ContainsKey(named.Text)) {
+                            usedVariables.Add(named.Text, named.Text);
                         }
                     }
                 }
@@ -695,11 +706,18 @@ namespace Solrator {
                 for (int i = 0; i < tokensColumn.Count; i++) {
                     usedVariables = new DictionaryList<string, string>();
                     // Index 3 skips COLUMN, the name and "=". Options are left out because their
-                    // values come from row evaluation and never depend on another column.
+                    // values come from row evaluation and never depend on another column. A SUM
+                    // reads every other COLUMN-defined column between its bounds.
                     for (int j = 3; j < tokensColumn[i].Count; j++) {
                         if (tokensColumn[i][j].Type == Token.COLUMN_NAME) {
                             if (!usedVariables.ContainsKey(tokensColumn[i][j].Text) && !optionsTable.ContainsKey(tokensColumn[i][j].Text)) {
                                 usedVariables.Add(tokensColumn[i][j].Text, tokensColumn[i][j].Text);
+                            }
+                        } else if (tokensColumn[i][j].Type == Token.SUM) {
+                            for (int k = Math.Max((int)tokensColumn[i][j].Tokens[0].Value - options.Count, 0); k <= (int)tokensColumn[i][j].Tokens[1].Value - options.Count; k++) {
+                                if (columnList[k] != tokensColumn[i][1].Text && !usedVariables.ContainsKey(columnList[k])) {
+                                    usedVariables.Add(columnList[k], columnList[k]);
+                                }
                             }
                         }
                     }
@@ -994,6 +1012,7 @@ namespace Solrator {
             foreach (List<Token> list in tokens) {
                 stack = new List<Token>();
                 column = 0;
+                execStack = null;
                 for (int i = 2; i < list.Count; i++) {
                     token = list[i];
                     if (token.Type == Token.COMMA) {
@@ -1047,8 +1066,8 @@ namespace Solrator {
                     column++;
                 }
                 // Leftover option columns repeat the row's last expression. If the line had no
-                // expression, execStack is null, the copy is null, and execution skips the cell.
-                while (column < Options.Count) {
+                // expression, execStack is null and the cells stay empty, which execution skips.
+                while (column < Options.Count && execStack != null) {
                     if (column >= columnCount) {
                         errorLineNumbers.Add(token.Line);
                         return "You are trying to access a column that is outside the model configuration in line " + token.Line.ToString() + ".";
@@ -1062,6 +1081,7 @@ namespace Solrator {
 
             // Each COLUMN line fills one grid column with the same expression for every row,
             // starting right after the option columns.
+            column = options.Count;
             foreach (List<Token> list in tokensColumn) {
                 stack = new List<Token>();
                 for (int i = 3; i < list.Count; i++) {
@@ -1125,8 +1145,10 @@ namespace Solrator {
                     if (token.Tokens.Count == 0) {
                         excelStack.Add(token.Text);
                     } else {
-                        excelStack.Add(token.Text + token.Tokens[0].Text);
+                        excelStack.Add(token.Text + token.Tokens[0].Text + (token.Tokens.Count > 1 ? token.Tokens[1].Text : ""));
                     }
+                } else if (token.Type == Token.COLUMN_NAME) {
+                    excelStack.Add(NameToColumn(token.Text) + Model.ROW_TOKEN);
                 } else {
                     excelStack.Add(token.Text);
                 }
@@ -1184,8 +1206,8 @@ namespace Solrator {
         /// </summary>
         private string DetermineExecutionOrder(List<int> order, DictionaryList<string, DictionaryList<string, string>> o) {
             // Each pass takes every entry whose dependencies are all resolved; up to 5 passes per
-            // entry are allowed before reporting a cycle.
-            int iterations = o.Count * 5;
+            // entry, and one more that finds nothing left, are allowed before reporting a cycle.
+            int iterations = o.Count * 5 + 1;
             bool finished = false;
 
             order.Clear();
@@ -1475,6 +1497,11 @@ namespace Solrator {
                 op = excelStacks[row, j];
                 for (int k = 0; k < sortedList.Length; k++) {
                     if (op.IndexOf(sortedList[k]) >= 0) {
+                        // PREVIOUS n row and PREVIOUS row read that row n columns back, or one.
+                        for (int n = 1; n <= 9; n++) {
+                            op = op.Replace(Model.KEYWORD_PREVIOUS + n + sortedList[k], IndexToColumn(j + 1 - n) + excelVariableTable[sortedList[k]].ToString());
+                        }
+                        op = op.Replace(Model.KEYWORD_PREVIOUS + sortedList[k], IndexToColumn(j) + excelVariableTable[sortedList[k]].ToString());
                         // References are written one column to the right (j+1), since spreadsheet
                         // column A holds the row names.
                         op = op.Replace(sortedList[k], IndexToColumn(j+1) + excelVariableTable[sortedList[k]].ToString());
@@ -1514,11 +1541,14 @@ namespace Solrator {
         private string NameToColumn(string option) {
             for (int i = 0; i < options.Count; i++) {
                 if (options[i] == option) {
-                    // Option i maps to column letter B + i, as column A holds row names. Names
-                    // that are not options map to "A".
+                    // Option i maps to column letter B + i, as column A holds row names. A
+                    // COLUMN-defined column follows the options; other names map to "A".
                     char c = (char)(66 + i);
                     return c.ToString();
                 }
+            }
+            if (columnTable.ContainsKey(option)) {
+                return IndexToColumn(ResolveColumnPos(option) + 1);
             }
             return "A";
         }

@@ -9,13 +9,13 @@ namespace Solrator {
         // constants
         public const int STRING = 0;
         public const int NUMBER = 2;
-        public const int DOCUMENT_NAME = 3;
+        public const int DOCUMENT_NAME = 1;
         /// <summary>
-        /// DOCUMENT_NAME, VARIABLE and VARIABLE_DEFINITION share the value 3, so type checks cannot
-        /// tell them apart.
+        /// DOCUMENT_NAME, VARIABLE and VARIABLE_DEFINITION each have their own value, so type
+        /// checks tell them apart.
         /// </summary>
         public const int VARIABLE = 3;
-        public const int VARIABLE_DEFINITION = 3;
+        public const int VARIABLE_DEFINITION = 21;
         public const int COMMA = 4; 
         public const int PLUS = 5;
         public const int MINUS = 6;
@@ -119,9 +119,9 @@ namespace Solrator {
             } catch {
             }
 
-            // StartsWith, not Equals, because the PREVIOUS token also carries its offset and row
-            // name until Model splits them off.
-            if (text.StartsWith(Model.KEYWORD_PREVIOUS)) {
+            // A match at the start, not Equals, because the PREVIOUS token also carries its offset
+            // and row name until Model splits them off; a name such as PREVIOUSLY is no keyword.
+            if (System.Text.RegularExpressions.Regex.IsMatch(text, "^" + Model.KEYWORD_PREVIOUS + "(?![A-Z_])")) {
                 type = PREVIOUS;
             } else if (text.Equals(Model.KEYWORD_FOR)) {
                 type = FOR;

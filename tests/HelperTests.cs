@@ -22,6 +22,21 @@ namespace Solrator.Tests
             CollectionAssert.AreEqual(new[] { "b" }, list.KeyList);
             CollectionAssert.AreEqual(new[] { 2 }, list.ValueList);
             Assert.Throws<NotImplementedException>(() => list.Add(4));
+
+            // Assignments by key or position, Sort and removal by key keep keys and values in step.
+            list["c"] = 1;
+            list["b"] = 5;
+            list[1] = 4;
+            Assert.AreEqual(4, list["c"]);
+            list["d"] = 3;
+            list.Sort();
+            CollectionAssert.AreEqual(new[] { "d", "c", "b" }, list.KeyList);
+            CollectionAssert.AreEqual(new[] { 3, 4, 5 }, list.ValueList);
+            list["e"] = 4;
+            Assert.IsTrue(list.RemoveByKey("e"));
+            CollectionAssert.AreEqual(new[] { "d", "c", "b" }, list.KeyList);
+            CollectionAssert.AreEqual(new[] { 3, 4, 5 }, list.ValueList);
+            Assert.AreEqual(3, list.Count);
         }
     }
 }

@@ -69,6 +69,7 @@ namespace Solrator.Tests
         [TestCase("a = 1 + * 2", "Invalid syntax in line 1.", 1)]
         [TestCase("a = 1, PREVIOUS 2", "The PREVIOUS statement is FOR <count> <expression>.  There is no expression in line 1.", 1)]
         [TestCase("a = 1 FOR", "The FOR statement is <expression> FOR <count>.  There is an error in the <count> location in line 1.", 1)]
+        [TestCase("a = 1\n5", "Invalid syntax in line 2.", 2)]
         [TestCase("a = 1, 2, 3", "You are trying to access a column that is outside the model configuration in line 1.", 1)]
         public void SolveReportsTheErrorAndItsLine(string code, string message, int line)
         {
@@ -77,6 +78,37 @@ namespace Solrator.Tests
             model.Code = code;
             Assert.AreEqual(message, model.Solve());
             CollectionAssert.AreEqual(new[] { line }, model.ErrorLineNumbers);
+        }
+
+        [Test]
+        public void SolveRunsWhatARowOrColumnReadsFirst()
+        {
+            Model model = Solved(
+                "LAG = 0, PREVIOUS SALES + 0\n" +
+                "SALES = 10, 20\n" +
+                "COLUMN BOTH = SUM FIRST THROUGH LAST\n" +
+                "COLUMN FIRST = Y1\n" +
+                "COLUMN LAST = Y2",
+                "Y1", "Y2");
+            CollectionAssert.AreEqual(new double[] { 0, 10, 10, 0, 10 }, Row(model, "LAG"));
+            CollectionAssert.AreEqual(new double[] { 10, 20, 30, 10, 20 }, Row(model, "SALES"));
+        }
+
+        [Test]
+        public void NamesMayHoldKeywordsAndARowMayBeLeftEmpty()
+        {
+            Model model = Solved(
+                "EMPTY =\n" +
+                "FORECAST = 1, PREVIOUS + 1\n" +
+                "SUMMARY = FORECAST * 2\n" +
+                "PREVIOUSLY = FORECAST\n" +
+                "NONE =\n" +
+                "COLUMN COLUMNS = SUM Y1 THROUGH Y2",
+                "Y1", "Y2");
+            CollectionAssert.AreEqual(new double[] { 0, 0, 0 }, Row(model, "EMPTY"));
+            CollectionAssert.AreEqual(new double[] { 2, 4, 6 }, Row(model, "SUMMARY"));
+            CollectionAssert.AreEqual(new double[] { 1, 2, 3 }, Row(model, "PREVIOUSLY"));
+            CollectionAssert.AreEqual(new double[] { 0, 0, 0 }, Row(model, "NONE"));
         }
 
         [Test]
@@ -117,10 +149,20 @@ namespace Solrator.Tests
         [Test]
         public void BuildCsvWritesSpreadsheetFormulas()
         {
-            Model model = Solved("SALES = 1, PREVIOUS + 1\nCOST = SALES * 2\nCOLUMN T = SUM Y1 THROUGH Y2", "Y1", "Y2");
-            Assert.AreEqual(
-                "\"SALES\",\"=1\",\"=B2+1\",\"=SUM(B2:C2)\"" + Environment.NewLine +
-                "\"COST\",\"=B2*2\",\"=C2*2\",\"=SUM(B3:C3)\"", model.BuildCsv());
+            Model model = Solved(
+                "SALES = 1, PREVIOUS + 1\n" +
+                "COST = SALES * 2\n" +
+                "LAG = 0, PREVIOUS SALES + 0\n" +
+                "BACK = 0, 0, PREVIOUS 2 SALES\n" +
+                "COLUMN T = SUM Y1 THROUGH Y3\n" +
+                "COLUMN H = T / 2",
+                "Y1", "Y2", "Y3");
+            Assert.AreEqual(string.Join(Environment.NewLine, new[] {
+                "\"SALES\",\"=1\",\"=B2+1\",\"=C2+1\",\"=SUM(B2:D2)\",\"=E2/2\"",
+                "\"COST\",\"=B2*2\",\"=C2*2\",\"=D2*2\",\"=SUM(B3:D3)\",\"=E3/2\"",
+                "\"LAG\",\"=0\",\"=B2+0\",\"=C2+0\",\"=SUM(B4:D4)\",\"=E4/2\"",
+                "\"BACK\",\"=0\",\"=0\",\"=B2\",\"=SUM(B5:D5)\",\"=E5/2\"" }),
+                model.BuildCsv());
         }
     }
 }
