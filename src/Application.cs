@@ -110,8 +110,8 @@ namespace Solrator {
 			// Fields not read back from the elements below keep their values, so the application's
 			// name, path and settings file name survive a load.
 			
-			foreach (XmlElement node in element.ChildNodes) {
-				// Element names not listed here are ignored.
+			foreach (XmlNode node in element.ChildNodes) {
+				// Element names not listed here are ignored, and so are comments.
 				switch (node.Name) {
 					case PROPERTY_CURRENTPATH:
 						CurrentPath = node.InnerText;
@@ -373,8 +373,8 @@ namespace Solrator {
 		    // A missing or unreadable file is ignored and leaves the fields as they were.
 		    try {
 			doc.Load(fileName);
-			// LastChild is taken as the root element, which follows any XML declaration.
-			Construct((XmlElement) doc.LastChild);
+			// The root element is taken, whatever declaration or comments stand around it.
+			Construct(doc.DocumentElement);
 		    }
 		    catch {
 		    }
@@ -408,8 +408,9 @@ namespace Solrator {
 				return "";
 			}
 			
-			// A successful pick also moves CurrentPath to the chosen file's folder.
-			CurrentFileName = d.FileName;
+			// A successful pick also moves CurrentPath to the chosen file's folder. The caller names
+			// the current document once the file has loaded.
+			CurrentPath = GetPath(d.FileName);
 			return d.FileName;
 		}
 
@@ -425,8 +426,9 @@ namespace Solrator {
 			else {
 				d.InitialDirectory	= CurrentPath;
 				// Proposes the default name inside the current folder, e.g. "C:\a" with "m.csv"
-				// gives "C:\a\m.csv". This relies on CurrentPath never ending in a backslash.
-				d.FileName			= CurrentPath + "\\" + defaultFileName;
+				// gives "C:\a\m.csv", or the bare name while there is no current folder. This
+				// relies on CurrentPath never ending in a backslash.
+				d.FileName			= (CurrentPath.Length > 0 ? CurrentPath + "\\" : "") + defaultFileName;
 			}
 			if (fileFilter.Length > 0) {
 				d.Filter			= fileFilter;
@@ -457,7 +459,7 @@ namespace Solrator {
 			}
 			else {
 				d.InitialDirectory	= CurrentPath;
-				d.FileName			= CurrentPath + "\\" + defaultFileName;
+				d.FileName			= (CurrentPath.Length > 0 ? CurrentPath + "\\" : "") + defaultFileName;
 			}
 			if (fileFilter.Length > 0) {
 				d.Filter			= fileFilter;
@@ -872,10 +874,10 @@ namespace Solrator {
 		public static string ChangePath(string file, string newPath) {
 			// A trailing backslash on newPath is dropped before the swap. For example,
 			// "C:\a\b.nlp" with "D:\x\" gives "D:\x\b.nlp". Every occurrence of the old path text
-			// is replaced.
+			// is replaced; a file with no path is put under the new one.
 			string path		= (newPath.EndsWith("\\") ? newPath.Substring(0, newPath.Length - 1) : newPath);
 
-			return file.Replace(GetPath(file), path);
+			return (GetPath(file).Length > 0 ? file.Replace(GetPath(file), path) : path + "\\" + file);
 		}
 
         /// <summary>

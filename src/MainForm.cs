@@ -1205,7 +1205,7 @@ namespace Solrator
             Solrator.Windows.AcquireStringDialog dlg = new Solrator.Windows.AcquireStringDialog("Enter URL:",
                 "Download Model", "http://");
             if (dlg.ShowDialog() == DialogResult.Cancel) return;
-            this.Open(dlg.Value, false);
+            if (!this.Open(dlg.Value, false)) return;
             ignoreChange = true;
             // Open stores the URL as the current file name. Clearing it makes a later Save go
             // through Save As.
@@ -1289,6 +1289,7 @@ namespace Solrator
             {
                 app.Model.Options.Add(s);
             }
+            this.PopulateOptionComboBox();
             app.ClearUndoStack();
             string path = app.CurrentPath;
             app.CurrentFileName = "";
@@ -1313,7 +1314,7 @@ namespace Solrator
                 "Open Decision Model", "", "Natural Language Program (*.nlp)|*.nlp|All Files (*.*)|*.*");
             // An empty name means the open dialog was cancelled.
             if (fileName.Length == 0) return;
-            this.Open(fileName, false);
+            if (!this.Open(fileName, false)) return;
             ignoreChange = true;
             this.textBoxCode.Text = app.Model.Code;
             this.CmdRefresh();
@@ -1590,8 +1591,9 @@ namespace Solrator
                 - left - doc.DefaultPageSettings.Margins.Right;
             Font font = new Font(FontFamily.GenericSansSerif, 12);
             g.DrawString(doc.DocumentName, font, Brushes.Black, 0, PRINT_HEADER_TEXT_TOP);
-            g.DrawLine(new Pen(Brushes.Black), 0, PRINT_HEADER_LINE_TOP,
+            g.DrawLine(Pens.Black, 0, PRINT_HEADER_LINE_TOP,
                 width, PRINT_HEADER_LINE_TOP);
+            font.Dispose();
         }
         
         private void PrintFooter(Graphics g, System.Drawing.Printing.PrintDocument doc)
@@ -1605,7 +1607,7 @@ namespace Solrator
             int height = (int)doc.DefaultPageSettings.PrintableArea.Height
                 - top - doc.DefaultPageSettings.Margins.Bottom;
             Font font = new Font(FontFamily.GenericSansSerif, 12);
-            g.DrawLine(new Pen(Brushes.Black), 0, (height + PRINT_FOOTER_LINE_TOP),
+            g.DrawLine(Pens.Black, 0, (height + PRINT_FOOTER_LINE_TOP),
                 width, (height + PRINT_FOOTER_LINE_TOP));
             // hh with tt gives a 12-hour clock with AM/PM.
             string s = String.Format("{0:dd-MMM-yyyy hh:mm:ss tt}", DateTime.Now);
@@ -1615,6 +1617,7 @@ namespace Solrator
             // Right-aligns the page number: x is the usable width minus the measured text width.
             g.DrawString(s, font,
                 Brushes.Black, (float)(width - (int)size.Width), (float)(height + PRINT_FOOTER_TEXT_TOP));
+            font.Dispose();
         }
         
         private void PrintSolution(Graphics g)
@@ -1624,6 +1627,7 @@ namespace Solrator
             List<int> widths = new List<int>();
             this.PrintHeader(g, font, widths);
             int numberOfRows = this.PrintCells(g, font, widths);
+            font.Dispose();
             // Pages run across the columns first, then down the rows. widths[0] is the leading
             // Object column and each other entry is one data column. Example: 10 list columns,
             // printSolutionColumn 1 and 4 widths print columns 1 to 3. Since 10 > 1 + 3, the next
@@ -1725,7 +1729,7 @@ namespace Solrator
             int top, int width, int height)
         {
             g.FillRectangle(Brushes.Silver, left, top, width, height);
-            g.DrawRectangle(new Pen(Brushes.Black), left, top, width, height);
+            g.DrawRectangle(Pens.Black, left, top, width, height);
             SizeF size = g.MeasureString(s, font);
             // Centres the text: left + (width - textWidth) / 2. Example: a 100-wide cell with
             // 60-wide text starts the text 20 in.
@@ -1736,7 +1740,7 @@ namespace Solrator
         private void PrintCell(Graphics g, string s, Font font, int left,
             int top, int width, int height)
         {
-            g.DrawRectangle(new Pen(Brushes.Black), left, top, width, height);
+            g.DrawRectangle(Pens.Black, left, top, width, height);
             SizeF size = g.MeasureString(s, font);
             g.DrawString(s, font, Brushes.Black,
                 (float)(left + (width - size.Width) / 2), (float)(top + PRINT_CELL_TEXT_Y_OFFSET));
@@ -1862,7 +1866,8 @@ namespace Solrator
         }
 
         /// <summary>
-        /// Returns false only for Cancel. No goes on without saving, and Yes saves first.
+        /// Returns false for Cancel, and for Yes when the model was not saved (Save As cancelled or
+        /// the save failed). No goes on without saving.
         /// </summary>
         private bool CheckForSave()
         {
@@ -1870,7 +1875,7 @@ namespace Solrator
                 + "from the last time it was saved.  Do you want to save the model before you perform this action?");
             if (dr == DialogResult.Cancel) return false;
             if (dr == DialogResult.Yes) this.CmdSave();
-            return true;
+            return !app.Dirty || dr == DialogResult.No;
         }
 
         /// <summary>
@@ -1885,13 +1890,13 @@ namespace Solrator
         
         /// <summary>
         /// With dirtyState true, the user is asked about unsaved changes first. Both callers pass
-        /// false because they have already asked.
+        /// false because they have already asked. Returns whether the file was loaded.
         /// </summary>
-        private void Open(string fileName, bool dirtyState)
+        private bool Open(string fileName, bool dirtyState)
         {
             if (dirtyState)
             {
-                if (!this.CheckForSave()) return;
+                if (!this.CheckForSave()) return false;
             }
             try
             {
@@ -1906,7 +1911,7 @@ namespace Solrator
                     "Could not open the file, " + fileName + ".  " + ex.Message);
                 app.RemoveRecentFile(fileName);
                 this.ProcessApplicationState();
-                return;
+                return false;
             }
             // After a load the undo stack holds just the loaded model as its starting point, and
             // the model counts as unchanged.
@@ -1917,6 +1922,7 @@ namespace Solrator
             this.CmdRefresh();
             app.State = ApplicationState.Editing;
             this.ProcessApplicationState();
+            return true;
         }
 
         private void PopulateOptionComboBox()

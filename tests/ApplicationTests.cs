@@ -121,6 +121,7 @@ namespace Solrator.Tests
             Assert.AreEqual("C:\\a\\c.csv", Application.ChangeFileName("C:\\a\\b.nlp", "c.csv"));
             Assert.AreEqual("C:\\a\\b.csv", Application.ChangeExtension("C:\\a\\b.nlp", "csv"));
             Assert.AreEqual("D:\\x\\b.nlp", Application.ChangePath("C:\\a\\b.nlp", "D:\\x\\"));
+            Assert.AreEqual("D:\\x\\b.nlp", Application.ChangePath("b.nlp", "D:\\x\\"));
 
             Application app = new Application();
             app.CurrentFileName = "C:\\models\\plan.nlp";

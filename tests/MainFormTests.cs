@@ -34,10 +34,16 @@ namespace Solrator.Tests
         const string ModelXml = "<?xml version=\"1.0\"?><Model><Name>Plan</Name><Description>Yearly plan</Description>"
             + "<Code>A = 1, PREVIOUS + 1</Code><Option>Y1</Option><Option>Y2</Option></Model>";
 
-        /// <summary>
-        /// Starts the program's window, unless it is open already, and makes a new model through File > New.
-        /// </summary>
         void StartWithNewModel(params string[] options)
+        {
+            StartWithNewModel(true, options);
+        }
+
+        /// <summary>
+        /// Starts the program's window, unless it is open already, and makes a new model through File > New,
+        /// then accepts or cancels Model Properties.
+        /// </summary>
+        void StartWithNewModel(bool acceptProperties, params string[] options)
         {
             if (form == null)
             {
@@ -53,7 +59,7 @@ namespace Solrator.Tests
             });
             Gui.WhenShown("Model Properties", delegate(Form dialog)
             {
-                Gui.Field<Button>(dialog, "buttonOk").PerformClick();
+                Gui.Field<Button>(dialog, acceptProperties ? "buttonOk" : "buttonCancel").PerformClick();
             });
             Get<ToolStripMenuItem>("menuItemNew").PerformClick();
         }
@@ -103,6 +109,16 @@ namespace Solrator.Tests
             SyntaxSensitiveTextBox code = Get<SyntaxSensitiveTextBox>("textBoxCode");
             Assert.IsTrue(code.Enabled);
             Assert.AreEqual("", code.Text);
+        }
+
+        [Test]
+        public void FileNewWithThePropertiesCancelledKeepsTheOptionsForTheTabs()
+        {
+            StartWithNewModel(false, "Y1", "Y2");
+            CollectionAssert.AreEqual(new[] { "Y1", "Y2" }, App.Model.Options);
+            Get<TabControl>("tabControlMain").SelectedIndex = 1;
+            Get<TabControl>("tabControlMain").SelectedIndex = 0;
+            Assert.AreEqual(0, Get<ComboBox>("comboBoxOption").SelectedIndex);
         }
 
         [Test]
@@ -212,6 +228,17 @@ namespace Solrator.Tests
             StartWithNewModel("Y1");
             Get<SyntaxSensitiveTextBox>("textBoxCode").Text = "A = 1";
             App.Dirty = true;
+            // Yes, then cancelling Save As, keeps the model open and changed.
+            Gui.WhenShown("Solrator", delegate(Form box) { box.DialogResult = DialogResult.Yes; });
+            Gui.WhenShown("Save Decision Model", delegate(Form dialog)
+            {
+                foreach (Control control in dialog.Controls)
+                    if (control is Button && control.Text == "Cancel") ((Button)control).PerformClick();
+            });
+            Get<ToolStripMenuItem>("menuItemClose").PerformClick();
+            Assert.AreEqual(ApplicationState.Editing, App.State);
+            Assert.IsTrue(App.Dirty);
+
             string asked = null;
             Gui.WhenShown("Solrator", delegate(Form box)
             {

@@ -197,7 +197,7 @@ namespace Solrator.Windows
             int i;
 
             // Check data entry
-            if ( this.textBoxName.Text.Length == 0 )
+            if ( this.textBoxName.Text.Trim().Length == 0 )
             {
                 // The dialog stays open and nothing is written to the model.
                 MessageBox.Show

@@ -627,8 +627,8 @@ namespace Solrator.Windows
             IntPtr res = IntPtr.Zero;
             IntPtr wparam = IntPtr.Zero;
 
-            // A non-zero wParam renders the range; zero would only measure it.
-            wparam = new IntPtr(1);
+            // A non-zero wParam renders the range; zero only measures it, as the page count does.
+            wparam = new IntPtr(calculatingPages ? 0 : 1);
 
             IntPtr lparam = IntPtr.Zero;
             // The struct is copied to unmanaged memory for the message and freed right after the
@@ -663,6 +663,7 @@ namespace Solrator.Windows
                 size = e.Graphics.MeasureString(header, this.Font);
                 e.Graphics.DrawString(header, this.Font, br, e.MarginBounds.Right - size.Width,
                     e.MarginBounds.Bottom + (2 * this.Font.Height));
+                br.Dispose();
             }
 
             // Callers loop on this value until it reaches TextLength.
