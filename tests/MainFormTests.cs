@@ -73,6 +73,9 @@ namespace Solrator.Tests
             File.WriteAllText(file, ModelXml);
             form = new MainForm();
             form.Show();
+            // Mono's file dialog takes a typed path only while the folder it shows exists: the one
+            // it remembers from an earlier run may be gone, so the program is given one first.
+            App.CurrentPath = Path.GetDirectoryName(file);
             Gui.WhenFileAsked("Open Decision Model", file);
             Get<ToolStripMenuItem>("menuItemOpen").PerformClick();
             return file;
@@ -319,6 +322,7 @@ namespace Solrator.Tests
             SolveOnSolutionTab("SALES = 100, PREVIOUS * 2\nCOST = SALES / 2");
             string csv = Path.Combine(Path.GetTempPath(), "solrator-export.csv");
             File.Delete(csv);
+            App.CurrentPath = Path.GetDirectoryName(csv);
             string said = null;
             Gui.WhenFileAsked("Export to Excel", csv, delegate
             {
