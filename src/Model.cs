@@ -744,14 +744,14 @@ namespace Solrator {
         /// </summary>
         private string CompileSyntaxCheckTokens() {
             // Tracks whether the last token ended a FOR clause, so a comma after it is allowed.
-            bool comma = false;
+            bool forPrev = false;
             int offset = 2;
             Token token = null;
-            // Despite its name, true means the last token completed an operand (value or ")"), so
-            // an operator or comma may follow.
-            bool openParenPrev = false;
+            // True when the last token completed an operand (value or ")"), so an operator or comma
+            // may follow.
+            bool operandPrev = false;
             // True right after a comma, the only place PREVIOUS is allowed.
-            bool operatorPrev = false;
+            bool commaPrev = false;
 
 
             for (int i = 0; i < tokens.Count; i++) {
@@ -766,33 +766,33 @@ namespace Solrator {
                             offset++;
                         }
                     } else if (token.Type == Token.CLOSE_PAREN) {
-                        openParenPrev = true;
+                        operandPrev = true;
                     } else {
                         if (j == offset) { // the first token after a line normally should be an operand
                             if (token.Type != Token.NUMBER && token.Type != Token.VARIABLE && token.Type != Token.NEGATIVE) {
                                 errorLineNumbers.Add(token.Line);
                                 return "Invalid syntax in line " + token.Line.ToString() + ".";
                             }
-                            openParenPrev = false;
-                            operatorPrev = false;
-                            comma = false;
+                            operandPrev = false;
+                            commaPrev = false;
+                            forPrev = false;
                         }
                         if (token.Type == Token.COMMA) {
-                            if (comma == true) {
-                                openParenPrev = false;
-                                operatorPrev = true;
-                                comma = false;
+                            if (forPrev == true) {
+                                operandPrev = false;
+                                commaPrev = true;
+                                forPrev = false;
                             } else {
-                                if (!openParenPrev) {
+                                if (!operandPrev) {
                                     errorLineNumbers.Add(token.Line);
                                     return "Invalid syntax in line " + token.Line.ToString() + ".";
                                 }
-                                openParenPrev = false;
-                                operatorPrev = true;
-                                comma = false;
+                                operandPrev = false;
+                                commaPrev = true;
+                                forPrev = false;
                             }
                         } else if (token.Type == Token.FOR) {
-                            if (!openParenPrev) {
+                            if (!operandPrev) {
                                 errorLineNumbers.Add(token.Line);
                                 return "The FOR statement is <expression> FOR <count>.  There is an error in the <expression> location in line " + token.Line.ToString() + ".";
                             }
@@ -809,11 +809,11 @@ namespace Solrator {
                             // line, so the loop's next index is already past it.
                             token.Tokens.Add(tokens[i][forPos]);
                             tokens[i].RemoveAt(forPos);
-                            openParenPrev = false;
-                            operatorPrev = false;
-                            comma = true;
+                            operandPrev = false;
+                            commaPrev = false;
+                            forPrev = true;
                         } else if (token.Type == Token.PREVIOUS) {
-                            if (!operatorPrev) {
+                            if (!commaPrev) {
                                 errorLineNumbers.Add(token.Line);
                                 return "Syntax error in line " + token.Line.ToString() + ".  A comma must always preceed PREVIOUS.";
                             }
@@ -844,9 +844,9 @@ namespace Solrator {
                                     }
                                     token.Tokens.Add(tokens[i][prevPos]);
                                     tokens[i].RemoveAt(prevPos);
-                                    openParenPrev = true;
-                                    operatorPrev = false;
-                                    comma = false;
+                                    operandPrev = true;
+                                    commaPrev = false;
+                                    forPrev = false;
                                     // continue skips the shared state reset so the flags set here
                                     // are kept.
                                     continue;
@@ -855,9 +855,9 @@ namespace Solrator {
                                     tokens[i][prevPos].Type == Token.MULTIPLY ||
                                     tokens[i][prevPos].Type == Token.DIVIDE ||
                                     tokens[i][prevPos].Type == Token.POW) {
-                                    openParenPrev = true;
-                                    operatorPrev = false;
-                                    comma = false;
+                                    operandPrev = true;
+                                    commaPrev = false;
+                                    forPrev = false;
                                     continue;
                                 } else {
                                     errorLineNumbers.Add(token.Line);
@@ -868,34 +868,34 @@ namespace Solrator {
                                     tokens[i][prevPos].Type == Token.MULTIPLY ||
                                     tokens[i][prevPos].Type == Token.DIVIDE ||
                                     tokens[i][prevPos].Type == Token.POW) {
-                                openParenPrev = true;
-                                operatorPrev = false;
-                                comma = false;
+                                operandPrev = true;
+                                commaPrev = false;
+                                forPrev = false;
                                 continue;
                             } else {
                                 errorLineNumbers.Add(token.Line);
                                 return "The PREVIOUS statement is FOR <count> <expression>.  There is syntax error in the PREVIOUS statement in line " + token.Line.ToString() + ".";
                             }
                         } else if (token.Type == Token.NUMBER || token.Type == Token.VARIABLE || token.Type == Token.NEGATIVE) {
-                            if (openParenPrev) {
+                            if (operandPrev) {
                                 errorLineNumbers.Add(token.Line);
                                 return "Invalid syntax in line " + token.Line.ToString() + ".";
                             }
-                            openParenPrev = (token.Type != Token.NEGATIVE);
-                            operatorPrev = false;
-                            comma = false;
+                            operandPrev = (token.Type != Token.NEGATIVE);
+                            commaPrev = false;
+                            forPrev = false;
                         } else if (token.Type == Token.PLUS ||
                                     token.Type == Token.MINUS ||
                                     token.Type == Token.MULTIPLY ||
                                     token.Type == Token.DIVIDE ||
                                     token.Type == Token.POW) {
-                            if (!openParenPrev) {
+                            if (!operandPrev) {
                                 errorLineNumbers.Add(token.Line);
                                 return "Invalid syntax in line " + token.Line.ToString() + ".";
                             }
-                            openParenPrev = false;
-                            operatorPrev = false;
-                            comma = false;
+                            operandPrev = false;
+                            commaPrev = false;
+                            forPrev = false;
                         } else {
                             errorLineNumbers.Add(token.Line);
                             return "Invalid syntax in line " + token.Line.ToString() + ".";
@@ -913,7 +913,7 @@ namespace Solrator {
             // Index 3 skips COLUMN, the name and "=".
             int offset = 3;
             Token token = null;
-            bool operatorPrev = false;
+            bool operandPrev = false;
 
             for (int i = 0; i < tokensColumn.Count; i++) {
                 for (int j = offset; j < tokensColumn[i].Count; j++) {
@@ -924,7 +924,7 @@ namespace Solrator {
                             errorLineNumbers.Add(token.Line);
                             return "Invalid syntax in line " + token.Line.ToString() + ".";
                         }
-                        operatorPrev = false;
+                        operandPrev = false;
                     }
 
                     if (token.Type == Token.SUM) {
@@ -967,23 +967,23 @@ namespace Solrator {
                         tokensColumn[i][k].Value = ResolveColumnPos(tokensColumn[i][k].Text);
                         token.Tokens.Add(tokensColumn[i][k]);
                         tokensColumn[i].RemoveAt(k);
-                        operatorPrev = true;
+                        operandPrev = true;
                     } else if (token.Type == Token.NUMBER || token.Type == Token.COLUMN_NAME) {
-                        if (operatorPrev) {
+                        if (operandPrev) {
                             errorLineNumbers.Add(token.Line);
                             return "Invalid syntax in line " + token.Line.ToString() + ".";
                         }
-                        operatorPrev = true;
+                        operandPrev = true;
                     } else if (token.Type == Token.PLUS ||
                                 token.Type == Token.MINUS ||
                                 token.Type == Token.MULTIPLY ||
                                 token.Type == Token.DIVIDE ||
                                 token.Type == Token.POW) {
-                        if (!operatorPrev) {
+                        if (!operandPrev) {
                             errorLineNumbers.Add(token.Line);
                             return "Invalid syntax in line " + token.Line.ToString() + ".";
                         }
-                        operatorPrev = false;
+                        operandPrev = false;
                     } else {
                         errorLineNumbers.Add(token.Line);
                         return "Invalid syntax in line " + token.Line.ToString() + ".";
