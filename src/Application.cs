@@ -999,10 +999,8 @@ namespace Solrator {
                         fileName);
                 System.Diagnostics.Process.Start(startInfo);
             }
-            catch (Exception ex)
+            catch (Exception)
             {
-                message = ex.Message;
-                message = ex.StackTrace;
                 message = "Microsoft Excel could not be launched.  Please verify that it was configured.";
                 return message;
             }
@@ -1015,8 +1013,7 @@ namespace Solrator {
         /// </summary>
         static string ConvertForCsv(string s)
         {
-            string temp = s.Replace("\"", "\"\"");
-            return "\"" + temp + "\"";
+            return "\"" + s.Replace("\"", "\"\"") + "\"";
         }
 		#endregion
 
@@ -1028,8 +1025,7 @@ namespace Solrator {
 		/// </summary>
 		private static string ToShortPathName(string longName) {
 			var shortNameBuffer	= new System.Text.StringBuilder(256);
-			int bufferSize		= shortNameBuffer.Capacity;
-			int length			= GetShortPathName(longName, shortNameBuffer, bufferSize);
+			GetShortPathName(longName, shortNameBuffer, shortNameBuffer.Capacity);
 
 			return shortNameBuffer.ToString();
 		}

@@ -149,7 +149,6 @@ namespace Solrator {
 			if (! dictionary.ContainsKey(key))
 				return false;
 
-			TValue item = dictionary[key];
 			// The value goes from the key's own position, even where an earlier key holds an equal value.
 			int index = keyList.IndexOf(key);
 			dictionary.Remove(key);

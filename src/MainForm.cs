@@ -1616,7 +1616,7 @@ namespace Solrator
             SizeF size = g.MeasureString(s, font);
             // Right-aligns the page number: x is the usable width minus the measured text width.
             g.DrawString(s, font,
-                Brushes.Black, (float)(width - (int)size.Width), (float)(height + PRINT_FOOTER_TEXT_TOP));
+                Brushes.Black, width - (int)size.Width, height + PRINT_FOOTER_TEXT_TOP);
             font.Dispose();
         }
         
@@ -1734,7 +1734,7 @@ namespace Solrator
             // Centres the text: left + (width - textWidth) / 2. Example: a 100-wide cell with
             // 60-wide text starts the text 20 in.
             g.DrawString(s, font, Brushes.Black,
-                (float)(left + (width - size.Width) / 2), (float)(top + 5));
+                left + (width - size.Width) / 2, top + PRINT_CELL_TEXT_Y_OFFSET);
         }
         
         private void PrintCell(Graphics g, string s, Font font, int left,
@@ -1743,7 +1743,7 @@ namespace Solrator
             g.DrawRectangle(Pens.Black, left, top, width, height);
             SizeF size = g.MeasureString(s, font);
             g.DrawString(s, font, Brushes.Black,
-                (float)(left + (width - size.Width) / 2), (float)(top + PRINT_CELL_TEXT_Y_OFFSET));
+                left + (width - size.Width) / 2, top + PRINT_CELL_TEXT_Y_OFFSET);
         }
         
         private void ProcessApplicationState()

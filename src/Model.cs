@@ -290,9 +290,8 @@ namespace Solrator {
             doc.Load(fileName);
             // LastChild is taken as the model element, which puts it after the XML declaration.
             Construct((XmlElement)doc.LastChild);
-            string extension = Application.GetFilenameWithoutExtension(fileName);
             // The file name without extension replaces any Name stored in the XML.
-            Name = extension;
+            Name = Application.GetFilenameWithoutExtension(fileName);
         }
         #endregion
 
@@ -334,8 +333,7 @@ namespace Solrator {
         /// This method is used to duplicate a model object.
         /// </summary>
         public IApplicationData Duplicate() {
-            Model o = new Model(this);
-            return o;
+            return new Model(this);
         }
         #endregion
 
@@ -1257,7 +1255,7 @@ namespace Solrator {
         private int ResolveColumnPos(string option) {
             int rc = 0;
             if (columnTable.ContainsKey(option)) {
-                rc = (int)columnTable[option] + options.Count;
+                rc = columnTable[option] + options.Count;
             } else {
                 rc = 0;
                 for (int i = 0; i < options.Count; i++) {
@@ -1528,8 +1526,7 @@ namespace Solrator {
 
         static private string ConvertForCsv(string s) {
             // Quotes are doubled and the field is wrapped in quotes, as CSV expects.
-            string op = s.Replace("\"", "\"\"");
-            return "\"" + op + "\"";
+            return "\"" + s.Replace("\"", "\"\"") + "\"";
         }
 
         private string IndexToColumn(int number) {

@@ -384,13 +384,6 @@ namespace Solrator.Windows
             string[] split = null;
             System.Text.RegularExpressions.Regex regex = null;
             int position = 0;
-            string lastSplitPiece = "";
-
-            // Default colors
-            Color defaultColor = ForeColor;
-
-            // Org selection start
-            int orgStart = start;
 
             // Default fonts
             Font boldFont = new Font(Font, FontStyle.Bold);
@@ -436,7 +429,6 @@ namespace Solrator.Windows
                 split = regex.Split(text);
 
                 position = start;
-                lastSplitPiece = "";
                 foreach (string str in split)
                 {
                     // Adjacent delimiters yield empty pieces, which move nothing.
@@ -490,8 +482,6 @@ namespace Solrator.Windows
 
                     // Delimiter pieces advance the position too.
                     position += str.Length;
-
-                    lastSplitPiece = str;
                 }
             }
         }
@@ -504,9 +494,6 @@ namespace Solrator.Windows
             string[] split = null;
             System.Text.RegularExpressions.Regex regex = null;
             int position = 0;
-
-            // Org selection start
-            int orgStart = start;
 
             // Newlines are kept as pieces so that position counts them.
             regex = new System.Text.RegularExpressions.Regex(@"([\n])");
